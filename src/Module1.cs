@@ -48,10 +48,10 @@ namespace talraNia.Video.FFMPEG
 		/// Stored encoded by EncodePointer. Decode with DecodePointer before dereferencing.
 		/// </summary>
 		[FixedAddressValueType]
-		internal unsafe static delegate*<void>* __onexitbegin_app_domain;
+		internal unsafe static void* __onexitbegin_app_domain;
 
 		[FixedAddressValueType]
-		internal unsafe static delegate*<void>* __onexitend_app_domain;
+		internal unsafe static void* __onexitend_app_domain;
 
 		[FixedAddressValueType]
 		internal static int LockCount;
@@ -81,17 +81,17 @@ namespace talraNia.Video.FFMPEG
 		[SecurityCritical]
 		public unsafe static extern void* EncodePointer(void* Ptr);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern void ContainerOrphanAll(std._Container_base0* p0);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern void ContainerSwapAll(std._Container_base0* p0, std._Container_base0* p1);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern void FacetIncref(std.locale.facet* p0);
@@ -100,12 +100,12 @@ namespace talraNia.Video.FFMPEG
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern AVFormatContext* OpenFormatContext(sbyte* p0, int p1, int p2, sbyte* p3, sbyte* p4, sbyte* p5, void* p6);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern int _itoa_s(int p0, sbyte* p1, ulong p2, int p3);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern void FreeString(sbyte* p0);
@@ -178,104 +178,104 @@ namespace talraNia.Video.FFMPEG
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern int avformat_find_stream_info(AVFormatContext* p0, AVDictionary** p1);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal static extern uint GetTickCount();
 
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern void WriteString(sbyte* p0);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern void* AllocateMemory(ulong p0);
 
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[SuppressUnmanagedCodeSecurity]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		internal static extern int __CxxQueryExceptionSize();
 
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		internal unsafe static extern int __CxxDetectRethrow(void* p0);
 
 		[MethodImpl(MethodImplOptions.Unmanaged)]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[SuppressUnmanagedCodeSecurity]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		internal unsafe static extern void* @new(ulong p0);
 
 		[SuppressUnmanagedCodeSecurity]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern std.exception* ExceptionConstruct(std.exception* p0, std.exception* p1);
 
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
 		[SuppressUnmanagedCodeSecurity]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
 
 		[MethodImpl(MethodImplOptions.Unmanaged)]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern void LockitRelease(std._Lockit* p0);
 
 		[SuppressUnmanagedCodeSecurity]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern std._Lockit* LockitAcquire(std._Lockit* p0, int p1);
 
 		[SuppressUnmanagedCodeSecurity]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern void FreeMemory(void* p0);
 
 		[SuppressUnmanagedCodeSecurity]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern void __ExceptionPtrCopy(void* p0, void* p1);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern void delete(void* p0);
 
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		internal unsafe static extern void ExceptionDestroy(std.exception* p0);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern std.exception* ExceptionConstruct(std.exception* p0, sbyte** p1);
 
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern void* memmove(void* p0, void* p1, ulong p2);
 
 		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -423,10 +423,11 @@ namespace talraNia.Video.FFMPEG
 		internal unsafe static extern AVOutputFormat* av_guess_format(sbyte* p0, sbyte* p1, sbyte* p2);
 
 		[MethodImpl(MethodImplOptions.Unmanaged)]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern void* calloc(ulong p0, ulong p1);
 
+		[DllImport("avutil", CallingConvention = CallingConvention.Cdecl)]
 		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
 		internal unsafe static extern int av_strerror(int p0, sbyte* p1, ulong p2);
@@ -436,7 +437,7 @@ namespace talraNia.Video.FFMPEG
 		internal unsafe static extern void* _getFiberPtrId();
 
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		internal static extern void _amsg_exit(int p0);
 
@@ -446,20 +447,20 @@ namespace talraNia.Video.FFMPEG
 
 		[SuppressUnmanagedCodeSecurity]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal static extern void Sleep(uint p0);
 
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		internal static extern void _cexit();
 
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		[SuppressUnmanagedCodeSecurity]
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		internal unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-		[DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+		[DllImport("MSVCR100.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 		[SuppressUnmanagedCodeSecurity]
 		[MethodImpl(MethodImplOptions.Unmanaged)]
 		internal static extern void terminate();
