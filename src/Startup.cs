@@ -43,7 +43,7 @@ namespace talraNia.Video.FFMPEG.c
 	{
 		internal static readonly ModuleUninitializer _ModuleUninitializer = new ModuleUninitializer();
 
-		private readonly Stack<EventHandler> handlers = new Stack<EventHandler>();
+		internal readonly Stack<EventHandler> handlers = new Stack<EventHandler>();
 
 		private ModuleUninitializer()
 		{
