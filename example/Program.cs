@@ -9,7 +9,7 @@ internal static class Program
 	private unsafe static void Main()
 	{
 		ReaderPrivateData reader = new ReaderPrivateData { Timeout = 5000 };
-		fr root;
+		ReaderPrivateDataRoot root;
 		Module1.Construct(&root, reader);
 
 		reader.LastPacket = Module1.GetTickCount();

@@ -20,31 +20,31 @@ namespace talraNia.Video.FFMPEG
 		internal static __enative_startup_state __native_startup_state;
 
 		/// <summary>
-		/// su: per-process start done. sx: native start done by this module. tg: native state
-		/// initialized, so _cexit is owed at exit. sw: default-domain start entered.
+		/// NativeStarted: the native start was done by this module. CexitPending: the native state
+		/// was initialized, so _cexit is owed at exit.
 		/// </summary>
 		[FixedAddressValueType]
-		internal static bool su, sx, tg, sw;
+		internal static bool PerProcessStarted, NativeStarted, CexitPending, DefaultDomainStarted;
 
 		/// <summary>
 		/// Started instances: Initialize raises it, unload and load-failure cleanup lower it.
 		/// </summary>
 		[FixedAddressValueType]
-		internal static int sy;
+		internal static int InstanceCount;
 
 		/// <summary>
 		/// Begin and end of the process exit list, stored encoded, and its capacity in entries.
 		/// </summary>
 		[FixedAddressValueType]
-		internal unsafe static void* vh, vi;
+		internal unsafe static void* __onexitbegin_m, __onexitend_m;
 
 		[FixedAddressValueType]
-		internal static ulong vg;
+		internal static ulong __exit_list_size_m;
 
 		[SecuritySafeCritical]
 		unsafe static Module1()
 		{
-			c.LanguageSupport languageSupport;
+			CrtImplementationDetails.LanguageSupport languageSupport;
 			Construct(&languageSupport);
 			try
 			{
@@ -60,7 +60,7 @@ namespace talraNia.Video.FFMPEG
 		/// The module has per-process start work: its process exit list.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
-		internal static bool acp()
+		internal static bool HasPerProcess()
 		{
 			return true;
 		}
@@ -69,40 +69,40 @@ namespace talraNia.Video.FFMPEG
 		/// The module has native start work: the C runtime state that _cexit closes.
 		/// </summary>
 		[return: MarshalAs(UnmanagedType.U1)]
-		internal static bool acq()
+		internal static bool HasNative()
 		{
 			return true;
 		}
 
 		[SecurityCritical]
-		internal static void act()
+		internal static void StartDefaultDomain()
 		{
-			sw = true;
-			if (acq() && !sx && __native_startup_state == __enative_startup_state.__uninitialized)
+			DefaultDomainStarted = true;
+			if (HasNative() && !NativeStarted && __native_startup_state == __enative_startup_state.__uninitialized)
 			{
 				if (!IsInitializationAllowed())
 				{
 					throw new InvalidOperationException("Managed initialization is refused under the loader lock, while DllMain attaches or detaches the process.");
 				}
 				__native_startup_state = __enative_startup_state.__initialized;
-				tg = sx = true;
+				CexitPending = NativeStarted = true;
 			}
-			if (acp() && !su)
+			if (HasPerProcess() && !PerProcessStarted)
 			{
 				_initatexit_m();
-				su = true;
+				PerProcessStarted = true;
 			}
 		}
 
 		[SecurityCritical]
-		internal unsafe static void adi(c.LanguageSupport* self)
+		internal unsafe static void InitializeStages(CrtImplementationDetails.LanguageSupport* self)
 		{
 			DomainFlag = AppDomain.CurrentDomain.IsDefaultAppDomain();
 			if (IsNativeStartupPending())
 			{
 				InitializeDefaultAppDomain(self);
 			}
-			Assign((gc*)self, "The C++ module failed to load during appdomain initialization.\n");
+			Assign((StringRoot*)self, "The C++ module failed to load during appdomain initialization.\n");
 			_initatexit_app_domain();
 			Initialized = 1;
 			InitializeUninitializer(self);
@@ -112,11 +112,11 @@ namespace talraNia.Video.FFMPEG
 		/// The last reference is gone: the process exit runs once per default-domain start.
 		/// </summary>
 		[SecurityCritical]
-		internal unsafe static void adl()
+		internal unsafe static void UninitializeDefaultDomain()
 		{
 			if (GetStartupFlag())
 			{
-				sw = false;
+				DefaultDomainStarted = false;
 				ExitCallback(null);
 			}
 		}
@@ -124,7 +124,7 @@ namespace talraNia.Video.FFMPEG
 		[SecurityCritical]
 		internal unsafe static void _exit_callback()
 		{
-			RunExitList(ref vh, ref vi, ref vg);
+			RunExitList(ref __onexitbegin_m, ref __onexitend_m, ref __exit_list_size_m);
 		}
 
 		[SecurityCritical]
@@ -166,21 +166,21 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		[SecurityCritical]
-		internal unsafe static void ady(object value)
+		internal unsafe static void AllocateLockHandle(object value)
 		{
 			System.IntPtr handlePointer = (System.IntPtr)GCHandle.Alloc(value);
 			LockHandle = handlePointer.ToPointer();
 		}
 
 		[SecuritySafeCritical]
-		internal static object adz()
+		internal static object GetLockObject()
 		{
 			System.ValueType handle = GetLockHandleValue();
 			return (handle == null) ? null : ((GCHandle)handle).Target;
 		}
 
 		[SecurityCritical]
-		internal unsafe static void aea()
+		internal unsafe static void FreeLockHandle()
 		{
 			((GCHandle)GetLockHandleValue()).Free();
 			LockHandle = null;
@@ -190,7 +190,7 @@ namespace talraNia.Video.FFMPEG
 		/// Byte-vector copy assignment: self gets _Right's bytes, in new storage only when its
 		/// capacity is short.
 		/// </summary>
-		internal unsafe static void aai(std.cs* self, std.cs* _Right)
+		internal unsafe static void CopyAssign(std.byte_vector* self, std.byte_vector* _Right)
 		{
 			if (self == _Right)
 			{

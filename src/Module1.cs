@@ -17,16 +17,16 @@ namespace talraNia.Video.FFMPEG
 		/// code can hold its address across garbage collections.
 		/// </summary>
 		[FixedAddressValueType]
-		internal static c.Progress.State FirstProgressState;
+		internal static CrtImplementationDetails.Progress.State FirstProgressState;
 
 		[FixedAddressValueType]
 		internal static bool DomainFlag;
 
 		[FixedAddressValueType]
-		internal static c.Progress.State SecondProgressState;
+		internal static CrtImplementationDetails.Progress.State SecondProgressState;
 
 		[FixedAddressValueType]
-		internal static c.Progress.State ThirdProgressState;
+		internal static CrtImplementationDetails.Progress.State ThirdProgressState;
 
 		[FixedAddressValueType]
 		internal static int Uninitialized;
@@ -35,7 +35,7 @@ namespace talraNia.Video.FFMPEG
 		internal static int Initialized;
 
 		[FixedAddressValueType]
-		internal static c.Progress.State FourthProgressState;
+		internal static CrtImplementationDetails.Progress.State FourthProgressState;
 
 		/// <summary>
 		/// Entry count of the app-domain exit table. _initatexit_app_domain sets it to 32 when it
@@ -549,17 +549,17 @@ namespace talraNia.Video.FFMPEG
 
 		/// <summary>
 		/// FFmpeg polls this during blocking I/O. A nonzero result aborts the operation and 0 lets
-		/// it continue. ctx must be storage set up by Construct(ab*, ...) whose handle has not been
+		/// it continue. ctx must be storage set up by Construct(ReaderPrivateData2Root*, ...) whose handle has not been
 		/// freed.
 		/// </summary>
 		internal unsafe static int Reader2InterruptCallback(void* ctx)
 		{
-			ref long lastPacket = ref Target((ab*)ctx).LastPacket;
+			ref long lastPacket = ref Target((ReaderPrivateData2Root*)ctx).LastPacket;
 			// Aborts when more milliseconds than Timeout have passed since LastPacket, or when
 			// Abort is set. Example: LastPacket 10000, tick 15001, Timeout 5000 gives elapsed
 			// 5001, which is over 5000, so 1 is returned. The uint tick is zero-extended, so it is
 			// never negative before the subtraction.
-			if ((long)(ulong)GetTickCount() - lastPacket <= Target((ab*)ctx).Timeout && !Target((ab*)ctx).Abort)
+			if ((long)(ulong)GetTickCount() - lastPacket <= Target((ReaderPrivateData2Root*)ctx).Timeout && !Target((ReaderPrivateData2Root*)ctx).Abort)
 			{
 				return 0;
 			}
@@ -570,7 +570,7 @@ namespace talraNia.Video.FFMPEG
 		/// Bit 0 of flags means the storage is freed after destruction. With the bit clear only the
 		/// destructor runs, and the caller keeps the memory.
 		/// </summary>
-		internal unsafe static void* DeletingDestroy(ab* self, uint flags)
+		internal unsafe static void* DeletingDestroy(ReaderPrivateData2Root* self, uint flags)
 		{
 			Destroy(self);
 			if ((flags & 1u) != 0)
@@ -584,23 +584,23 @@ namespace talraNia.Video.FFMPEG
 		/// The buffer is owned by self until ReleaseBuffer hands it over; Destroy frees it through
 		/// FreeMemory.
 		/// </summary>
-		internal unsafe static msclr.interop.details.bv* Construct(msclr.interop.details.bv* self, ulong _size)
+		internal unsafe static msclr.interop.details.char_buffer* Construct(msclr.interop.details.char_buffer* self, ulong _size)
 		{
 			*(long*)self = (long)AllocateMemory(_size);
 			return self;
 		}
 
-		internal unsafe static void Destroy(msclr.interop.details.bv* self)
+		internal unsafe static void Destroy(msclr.interop.details.char_buffer* self)
 		{
 			FreeMemory(*(void**)self);
 		}
 
-		internal unsafe static sbyte* GetBuffer(msclr.interop.details.bv* self)
+		internal unsafe static sbyte* GetBuffer(msclr.interop.details.char_buffer* self)
 		{
 			return (sbyte*)(*(void**)self);
 		}
 
-		internal unsafe static sbyte* ReleaseBuffer(msclr.interop.details.bv* self)
+		internal unsafe static sbyte* ReleaseBuffer(msclr.interop.details.char_buffer* self)
 		{
 			// The slot is zeroed, so ownership passes to the caller, who must free the returned
 			// buffer itself.
@@ -609,7 +609,7 @@ namespace talraNia.Video.FFMPEG
 			return (sbyte*)buffer;
 		}
 
-		internal unsafe static ab* Construct(ab* self, ReaderPrivateData2 t)
+		internal unsafe static ReaderPrivateData2Root* Construct(ReaderPrivateData2Root* self, ReaderPrivateData2 t)
 		{
 			// A normal GCHandle keeps t alive and findable from native code until Destroy frees
 			// it. The first eight bytes of self hold the handle value, not the object's address,
@@ -621,7 +621,7 @@ namespace talraNia.Video.FFMPEG
 
 		[SecurityCritical]
 		[DebuggerStepThrough]
-		internal unsafe static void Destroy(ab* self)
+		internal unsafe static void Destroy(ReaderPrivateData2Root* self)
 		{
 			// The handle is freed and the slot zeroed, so every Construct must be paired with
 			// exactly one Destroy. After Destroy, Target casts a zero IntPtr to GCHandle, which
@@ -633,7 +633,7 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		[SecuritySafeCritical]
-		internal unsafe static ReaderPrivateData2 Target(ab* self)
+		internal unsafe static ReaderPrivateData2 Target(ReaderPrivateData2Root* self)
 		{
 			System.IntPtr handlePointer = new System.IntPtr(*(void**)self);
 			System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePointer;
@@ -642,7 +642,7 @@ namespace talraNia.Video.FFMPEG
 			return (ReaderPrivateData2)handle.Target;
 		}
 
-		internal unsafe static byte* ElementAt(std.cs* self, ulong _Pos)
+		internal unsafe static byte* ElementAt(std.byte_vector* self, ulong _Pos)
 		{
 			// No range check is made here; _Pos must be below the element count.
 			return *(byte**)self + (long)_Pos;
@@ -654,7 +654,7 @@ namespace talraNia.Video.FFMPEG
 			return self;
 		}
 
-		internal unsafe static std.db* Construct(std.db* self, std.cv* _Al)
+		internal unsafe static std.db* Construct(std.db* self, std.wchar_allocator* _Al)
 		{
 			return self;
 		}
@@ -664,7 +664,7 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		[SpecialName]
-		internal unsafe static std.cv* Copy(std.cv* self, std.cv* other)
+		internal unsafe static std.wchar_allocator* Copy(std.wchar_allocator* self, std.wchar_allocator* other)
 		{
 			return self;
 		}
@@ -673,141 +673,141 @@ namespace talraNia.Video.FFMPEG
 		{
 		}
 
-		internal unsafe static std.cx* Construct(std.cx* self)
+		internal unsafe static std.byte_allocator* Construct(std.byte_allocator* self)
 		{
 			return self;
 		}
 
 		[SpecialName]
-		internal unsafe static std.cx* Copy(std.cx* self, std.cx* other)
+		internal unsafe static std.byte_allocator* Copy(std.byte_allocator* self, std.byte_allocator* other)
 		{
 			return self;
 		}
 
-		internal unsafe static void Deallocate(std.cv* self, char* _Ptr, ulong count)
+		internal unsafe static void Deallocate(std.wchar_allocator* self, char* _Ptr, ulong count)
 		{
 			delete(_Ptr);
 		}
 
-		internal unsafe static std.df* Begin(std.cs* self, std.df* result)
+		internal unsafe static std.byte_vector_iterator* Begin(std.byte_vector* self, std.byte_vector_iterator* result)
 		{
 			*(long*)result = *(long*)self;
 			return result;
 		}
 
-		internal unsafe static void DestroyRange(std.cs* self, byte* _First, byte* _Last)
+		internal unsafe static void DestroyRange(std.byte_vector* self, byte* _First, byte* _Last)
 		{
 		}
 
-		internal unsafe static void Deallocate(std.cx* self, byte* _Ptr, ulong count)
+		internal unsafe static void Deallocate(std.byte_allocator* self, byte* _Ptr, ulong count)
 		{
 			delete(_Ptr);
 		}
 
-		internal unsafe static ulong MaxSize(std.bt* self)
+		internal unsafe static ulong MaxSize(std.wstring* self)
 		{
 			return 9223372036854775806uL;
 		}
 
-		internal unsafe static ulong MaxSize(std.cs* self)
+		internal unsafe static ulong MaxSize(std.byte_vector* self)
 		{
 			return 18446744073709551615uL;
 		}
 
-		internal unsafe static std.df* Construct(std.df* self, byte* _Parg, std._Container_base0* _Pvector)
+		internal unsafe static std.byte_vector_iterator* Construct(std.byte_vector_iterator* self, byte* _Parg, std._Container_base0* _Pvector)
 		{
 			*(long*)self = (long)_Parg;
 			return self;
 		}
 
-		internal unsafe static std.df* Advance(std.df* self, long _Off)
+		internal unsafe static std.byte_vector_iterator* Advance(std.byte_vector_iterator* self, long _Off)
 		{
 			*(long*)self = *(long*)self + _Off;
 			return self;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		internal unsafe static bool NotEqual(std.aj* self, std.aj* _Right)
+		internal unsafe static bool NotEqual(std.byte_vector_const_iterator* self, std.byte_vector_const_iterator* _Right)
 		{
 			// Only the stored pointers are compared, so two iterators over different containers at
 			// the same address compare equal.
 			return ((((*(long*)self == *(long*)_Right) ? 1u : 0u) == 0));
 		}
 
-		internal unsafe static ulong MaxSize(std.cv* self)
+		internal unsafe static ulong MaxSize(std.wchar_allocator* self)
 		{
 			return 9223372036854775807uL;
 		}
 
-		internal unsafe static ulong MaxSize(std.cx* self)
+		internal unsafe static ulong MaxSize(std.byte_allocator* self)
 		{
 			return 18446744073709551615uL;
 		}
 
-		internal unsafe static std.aj* Construct(std.aj* self, byte* _Parg, std._Container_base0* _Pvector)
+		internal unsafe static std.byte_vector_const_iterator* Construct(std.byte_vector_const_iterator* self, byte* _Parg, std._Container_base0* _Pvector)
 		{
 			*(long*)self = (long)_Parg;
 			return self;
 		}
 
-		internal unsafe static std.aj* Advance(std.aj* self, long _Off)
+		internal unsafe static std.byte_vector_const_iterator* Advance(std.byte_vector_const_iterator* self, long _Off)
 		{
 			*(long*)self = *(long*)self + _Off;
 			return self;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		internal unsafe static bool Equal(std.aj* self, std.aj* _Right)
+		internal unsafe static bool Equal(std.byte_vector_const_iterator* self, std.byte_vector_const_iterator* _Right)
 		{
 			return ((*(long*)self == *(long*)_Right) ? 1u : 0u) != 0;
 		}
 
-		internal unsafe static void CheckCompatible(std.aj* self, std.aj* other)
+		internal unsafe static void CheckCompatible(std.byte_vector_const_iterator* self, std.byte_vector_const_iterator* other)
 		{
 		}
 
-		internal unsafe static int FormatInteger(int _Value, b.dg* _Dest, int _Radix)
+		internal unsafe static int FormatInteger(int _Value, DigitBuffer* _Dest, int _Radix)
 		{
 			// _Dest must hold at least 33 bytes: up to 32 digits for radix 2, plus the terminator.
 			return _itoa_s(_Value, (sbyte*)_Dest, 33uL, _Radix);
 		}
 
-		internal unsafe static void DestroyRange(byte* _First, byte* _Last, std.cx* _Al)
+		internal unsafe static void DestroyRange(byte* _First, byte* _Last, std.byte_allocator* _Al)
 		{
 		}
 
-		internal unsafe static std.cs* Assign(std.cs* self, std.cs* _Right)
+		internal unsafe static std.byte_vector* Assign(std.byte_vector* self, std.byte_vector* _Right)
 		{
-			aai(self, _Right);
+			CopyAssign(self, _Right);
 			return self;
 		}
 
-		internal unsafe static std.cx* GetAllocator(std.cs* self, std.cx* result)
+		internal unsafe static std.byte_allocator* GetAllocator(std.byte_vector* self, std.byte_allocator* result)
 		{
 			return result;
 		}
 
-		internal unsafe static byte* Dereference(std.df* self)
+		internal unsafe static byte* Dereference(std.byte_vector_iterator* self)
 		{
 			return *(byte**)self;
 		}
 
-		internal unsafe static std.df* Increment(std.df* self)
+		internal unsafe static std.byte_vector_iterator* Increment(std.byte_vector_iterator* self)
 		{
 			*(long*)self = *(long*)self + 1L;
 			return self;
 		}
 
-		internal unsafe static void OrphanRange(std.cs* self, byte* first, byte* last)
+		internal unsafe static void OrphanRange(std.byte_vector* self, byte* first, byte* last)
 		{
 		}
 
-		internal unsafe static byte* Dereference(std.aj* self)
+		internal unsafe static byte* Dereference(std.byte_vector_const_iterator* self)
 		{
 			return *(byte**)self;
 		}
 
-		internal unsafe static std.aj* Increment(std.aj* self)
+		internal unsafe static std.byte_vector_const_iterator* Increment(std.byte_vector_const_iterator* self)
 		{
 			*(long*)self = *(long*)self + 1L;
 			return self;
@@ -823,12 +823,12 @@ namespace talraNia.Video.FFMPEG
 			return default(std._Scalar_ptr_iterator_tag);
 		}
 
-		internal unsafe static void DestroyRange(byte* _First, byte* _Last, std.cx* _Al, std._Scalar_ptr_iterator_tag category)
+		internal unsafe static void DestroyRange(byte* _First, byte* _Last, std.byte_allocator* _Al, std._Scalar_ptr_iterator_tag category)
 		{
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		internal unsafe static bool AllocatorsEqual(std.cx* left, std.cx* right)
+		internal unsafe static bool AllocatorsEqual(std.byte_allocator* left, std.byte_allocator* right)
 		{
 			return true;
 		}
@@ -840,18 +840,18 @@ namespace talraNia.Video.FFMPEG
 			*(long*)_Right = (long)held;
 		}
 
-		internal unsafe static std.cs* Move(std.cs* _Arg)
+		internal unsafe static std.byte_vector* Move(std.byte_vector* _Arg)
 		{
 			return _Arg;
 		}
 
-		internal unsafe static std.cs* Forward(std.cs* _Arg)
+		internal unsafe static std.byte_vector* Forward(std.byte_vector* _Arg)
 		{
 			return _Arg;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		internal unsafe static bool AllocatorsNotEqual(std.cx* _Left, std.cx* _Right)
+		internal unsafe static bool AllocatorsNotEqual(std.byte_allocator* _Left, std.byte_allocator* _Right)
 		{
 			return false;
 		}
@@ -866,7 +866,7 @@ namespace talraNia.Video.FFMPEG
 			return _Val;
 		}
 
-		internal unsafe static void ConstructValue(std.cx* _Alval, byte* _Pdest, byte* _Src)
+		internal unsafe static void ConstructValue(std.byte_allocator* _Alval, byte* _Pdest, byte* _Src)
 		{
 			// A null destination skips the copy but still counts as constructed, so the placement
 			// delete runs only when the copy itself throws.
@@ -889,7 +889,7 @@ namespace talraNia.Video.FFMPEG
 			}
 		}
 
-		internal unsafe static void ConstructElement(std.cx* self, byte* _Ptr, byte* _Val)
+		internal unsafe static void ConstructElement(std.byte_allocator* self, byte* _Ptr, byte* _Val)
 		{
 			// Same rule as ConstructValue: a null _Ptr skips the copy, and the no-op placement
 			// delete runs only on a throw.
@@ -918,17 +918,17 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		/// <summary>
-		/// Same rule as Reader2InterruptCallback, but ctx must come from Construct(fr*, ...).
+		/// Same rule as Reader2InterruptCallback, but ctx must come from Construct(ReaderPrivateDataRoot*, ...).
 		/// Returns 1 to abort once elapsed exceeds Timeout or Abort is true. Elapsed equal to
 		/// Timeout still continues.
 		/// </summary>
 		internal unsafe static int ReaderInterruptCallback(void* ctx)
 		{
 			int timeout;
-			ref long lastPacket = ref Target((fr*)ctx).LastPacket;
+			ref long lastPacket = ref Target((ReaderPrivateDataRoot*)ctx).LastPacket;
 			long elapsed = (long)GetTickCount() - lastPacket;
-			timeout = Target((fr*)ctx).Timeout;
-			bool abort = Target((fr*)ctx).Abort;
+			timeout = Target((ReaderPrivateDataRoot*)ctx).Timeout;
+			bool abort = Target((ReaderPrivateDataRoot*)ctx).Abort;
 			if (elapsed <= timeout && !abort)
 			{
 				return 0;
@@ -937,9 +937,9 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		/// <summary>
-		/// Same flag rule: bit 0 frees the storage after Destroy(fr*).
+		/// Same flag rule: bit 0 frees the storage after Destroy(ReaderPrivateDataRoot*).
 		/// </summary>
-		internal unsafe static void* DeletingDestroy(fr* self, uint flags)
+		internal unsafe static void* DeletingDestroy(ReaderPrivateDataRoot* self, uint flags)
 		{
 			Destroy(self);
 			if ((flags & 1u) != 0)
@@ -949,9 +949,9 @@ namespace talraNia.Video.FFMPEG
 			return self;
 		}
 
-		internal unsafe static fr* Construct(fr* self, ReaderPrivateData t)
+		internal unsafe static ReaderPrivateDataRoot* Construct(ReaderPrivateDataRoot* self, ReaderPrivateData t)
 		{
-			// Same handle ownership as Construct(ab*, ...): t stays reachable until Destroy(fr*)
+			// Same handle ownership as Construct(ReaderPrivateData2Root*, ...): t stays reachable until Destroy(ReaderPrivateDataRoot*)
 			// frees the handle.
 			System.IntPtr handlePointer = (System.IntPtr)System.Runtime.InteropServices.GCHandle.Alloc(t);
 			*(void**)self = handlePointer.ToPointer();
@@ -960,7 +960,7 @@ namespace talraNia.Video.FFMPEG
 
 		[SecurityCritical]
 		[DebuggerStepThrough]
-		internal unsafe static void Destroy(fr* self)
+		internal unsafe static void Destroy(ReaderPrivateDataRoot* self)
 		{
 			System.IntPtr handlePointer = new System.IntPtr(*(void**)self);
 			System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePointer;
@@ -969,7 +969,7 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		[SecuritySafeCritical]
-		internal unsafe static ReaderPrivateData Target(fr* self)
+		internal unsafe static ReaderPrivateData Target(ReaderPrivateDataRoot* self)
 		{
 			System.IntPtr handlePointer = new System.IntPtr(*(void**)self);
 			System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePointer;
@@ -977,16 +977,16 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		/// <summary>
-		/// Same abort rule for writes; ctx must come from Construct(fu*, ...). Example: Timeout
+		/// Same abort rule for writes; ctx must come from Construct(WriterPrivateDataRoot*, ...). Example: Timeout
 		/// 3000 with elapsed 3000 returns 0, and elapsed 3001 returns 1.
 		/// </summary>
 		internal unsafe static int WriterInterruptCallback(void* ctx)
 		{
 			int timeout;
-			ref long lastPacket = ref Target((fu*)ctx).LastPacket;
+			ref long lastPacket = ref Target((WriterPrivateDataRoot*)ctx).LastPacket;
 			long elapsed = (long)GetTickCount() - lastPacket;
-			timeout = Target((fu*)ctx).Timeout;
-			bool abort = Target((fu*)ctx).Abort;
+			timeout = Target((WriterPrivateDataRoot*)ctx).Timeout;
+			bool abort = Target((WriterPrivateDataRoot*)ctx).Abort;
 			if (elapsed <= timeout && !abort)
 			{
 				return 0;
@@ -1005,9 +1005,9 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		/// <summary>
-		/// Same flag rule: bit 0 frees the storage after Destroy(fu*).
+		/// Same flag rule: bit 0 frees the storage after Destroy(WriterPrivateDataRoot*).
 		/// </summary>
-		internal unsafe static void* DeletingDestroy(fu* self, uint flags)
+		internal unsafe static void* DeletingDestroy(WriterPrivateDataRoot* self, uint flags)
 		{
 			Destroy(self);
 			if ((flags & 1u) != 0)
@@ -1017,9 +1017,9 @@ namespace talraNia.Video.FFMPEG
 			return self;
 		}
 
-		internal unsafe static fu* Construct(fu* self, WriterPrivateData t)
+		internal unsafe static WriterPrivateDataRoot* Construct(WriterPrivateDataRoot* self, WriterPrivateData t)
 		{
-			// Same handle ownership as Construct(ab*, ...): t stays reachable until Destroy(fu*)
+			// Same handle ownership as Construct(ReaderPrivateData2Root*, ...): t stays reachable until Destroy(WriterPrivateDataRoot*)
 			// frees the handle.
 			System.IntPtr handlePointer = (System.IntPtr)System.Runtime.InteropServices.GCHandle.Alloc(t);
 			*(void**)self = handlePointer.ToPointer();
@@ -1028,7 +1028,7 @@ namespace talraNia.Video.FFMPEG
 
 		[SecurityCritical]
 		[DebuggerStepThrough]
-		internal unsafe static void Destroy(fu* self)
+		internal unsafe static void Destroy(WriterPrivateDataRoot* self)
 		{
 			System.IntPtr handlePointer = new System.IntPtr(*(void**)self);
 			System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePointer;
@@ -1037,7 +1037,7 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		[SecuritySafeCritical]
-		internal unsafe static WriterPrivateData Target(fu* self)
+		internal unsafe static WriterPrivateData Target(WriterPrivateDataRoot* self)
 		{
 			System.IntPtr handlePointer = new System.IntPtr(*(void**)self);
 			System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePointer;
@@ -1143,22 +1143,22 @@ namespace talraNia.Video.FFMPEG
 		internal static void ThrowNestedModuleLoadException(System.Exception innerException, System.Exception nestedException)
 		{
 			// Always throws and never returns, so calls to it end their code path.
-			throw new c.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+			throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
 		}
 
 		internal static void ThrowModuleLoadException(string errorMessage)
 		{
-			throw new c.ModuleLoadException(errorMessage);
+			throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
 		}
 
 		internal static void ThrowModuleLoadException(string errorMessage, System.Exception innerException)
 		{
-			throw new c.ModuleLoadException(errorMessage, innerException);
+			throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
 		}
 
 		internal static void RegisterUnloadHandler(System.EventHandler handler)
 		{
-			c.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+			CrtImplementationDetails.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
 		}
 
 		[SecuritySafeCritical]
@@ -1173,7 +1173,7 @@ namespace talraNia.Video.FFMPEG
 		internal static bool IsNativeStartupPending()
 		{
 			int pending;
-			if ((acp() && !su) || (acq() && !sx && __native_startup_state == __enative_startup_state.__uninitialized))
+			if ((HasPerProcess() && !PerProcessStarted) || (HasNative() && !NativeStarted && __native_startup_state == __enative_startup_state.__uninitialized))
 			{
 				pending = 1;
 			}
@@ -1187,7 +1187,7 @@ namespace talraNia.Video.FFMPEG
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal static bool GetStartupFlag()
 		{
-			return sw;
+			return DefaultDomainStarted;
 		}
 
 		internal static void ResetInitialized()
@@ -1209,40 +1209,40 @@ namespace talraNia.Video.FFMPEG
 
 		internal static void ResetFirstProgressState()
 		{
-			FirstProgressState = c.Progress.State.None;
+			FirstProgressState = CrtImplementationDetails.Progress.State.None;
 		}
 
 		internal static void ResetThirdProgressState()
 		{
-			ThirdProgressState = c.Progress.State.None;
+			ThirdProgressState = CrtImplementationDetails.Progress.State.None;
 		}
 
 		internal static void ResetFourthProgressState()
 		{
-			FourthProgressState = c.Progress.State.None;
+			FourthProgressState = CrtImplementationDetails.Progress.State.None;
 		}
 
 		internal static void ResetSecondProgressState()
 		{
-			SecondProgressState = c.Progress.State.None;
+			SecondProgressState = CrtImplementationDetails.Progress.State.None;
 		}
 
 		[SecurityCritical]
-		internal unsafe static void InitializeDefaultAppDomain(c.LanguageSupport* self)
+		internal unsafe static void InitializeDefaultAppDomain(CrtImplementationDetails.LanguageSupport* self)
 		{
 			// Sets the failure message for this stage before the next step runs, so a failure
 			// there reports this text.
-			Assign((gc*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-			act();
+			Assign((StringRoot*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+			StartDefaultDomain();
 		}
 
 		[DebuggerStepThrough]
 		[SecurityCritical]
-		internal unsafe static void InitializeUninitializer(c.LanguageSupport* self)
+		internal unsafe static void InitializeUninitializer(CrtImplementationDetails.LanguageSupport* self)
 		{
 			// Sets the message for the registration step, then subscribes DomainUnload to the
 			// unload events.
-			Assign((gc*)self, "The C++ module failed to load during registration for the unload events.\n");
+			Assign((StringRoot*)self, "The C++ module failed to load during registration for the unload events.\n");
 			RegisterUnloadHandler(DomainUnload);
 		}
 
@@ -1259,14 +1259,14 @@ namespace talraNia.Video.FFMPEG
 			// only while the flag is set, and clearing the flag afterwards keeps a second call
 			// from running _cexit again.
 			_exit_callback();
-			su = false;
-			if (tg)
+			PerProcessStarted = false;
+			if (CexitPending)
 			{
 				_cexit();
 				__native_startup_state = __enative_startup_state.__uninitialized;
-				tg = false;
+				CexitPending = false;
 			}
-			sx = false;
+			NativeStarted = false;
 			return 0;
 		}
 
@@ -1283,11 +1283,11 @@ namespace talraNia.Video.FFMPEG
 				// The decrement result is captured before the exit callbacks run. The trailing
 				// step then depends only on whether this call took the count incremented in
 				// Initialize down to zero.
-				bool lastReference = System.Threading.Interlocked.Decrement(ref sy) == 0;
+				bool lastReference = System.Threading.Interlocked.Decrement(ref InstanceCount) == 0;
 				RunAppExitCallbacks();
 				if (lastReference)
 				{
-					adl();
+					UninitializeDefaultDomain();
 				}
 			}
 		}
@@ -1295,18 +1295,18 @@ namespace talraNia.Video.FFMPEG
 		[SecurityCritical]
 		[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 		[DebuggerStepThrough]
-		internal unsafe static void CleanupAfterLoadFailure(c.LanguageSupport* self, System.Exception innerException)
+		internal unsafe static void CleanupAfterLoadFailure(CrtImplementationDetails.LanguageSupport* self, System.Exception innerException)
 		{
 			// If cleanup throws, the original load failure and the new exception are both wrapped
 			// into one nested ModuleLoadException. The caller therefore still sees the first
 			// cause.
 			try
 			{
-				bool lastReference = System.Threading.Interlocked.Decrement(ref sy) == 0;
+				bool lastReference = System.Threading.Interlocked.Decrement(ref InstanceCount) == 0;
 				RunAppExitCallbacks();
 				if (lastReference)
 				{
-					adl();
+					UninitializeDefaultDomain();
 				}
 			}
 			catch (System.Exception nestedException)
@@ -1320,22 +1320,22 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		[SecurityCritical]
-		internal unsafe static c.LanguageSupport* Construct(c.LanguageSupport* self)
+		internal unsafe static CrtImplementationDetails.LanguageSupport* Construct(CrtImplementationDetails.LanguageSupport* self)
 		{
-			Construct((gc*)self);
+			Construct((StringRoot*)self);
 			return self;
 		}
 
 		[SecurityCritical]
-		internal unsafe static void Destroy(c.LanguageSupport* self)
+		internal unsafe static void Destroy(CrtImplementationDetails.LanguageSupport* self)
 		{
-			Destroy((gc*)self);
+			Destroy((StringRoot*)self);
 		}
 
 		[SecurityCritical]
 		[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 		[DebuggerStepThrough]
-		internal unsafe static void Initialize(c.LanguageSupport* self)
+		internal unsafe static void Initialize(CrtImplementationDetails.LanguageSupport* self)
 		{
 			bool incremented = false;
 			// The increment sits in the finally block of a constrained region so that a thread
@@ -1348,17 +1348,17 @@ namespace talraNia.Video.FFMPEG
 				// This text is the fallback message. Each later Assign on the same handle replaces
 				// it, so the ModuleLoadException reports the last stage that set a message before
 				// the failure.
-				Assign((gc*)self, "The C++ module failed to load.\n");
+				Assign((StringRoot*)self, "The C++ module failed to load.\n");
 				System.Runtime.CompilerServices.RuntimeHelpers.PrepareConstrainedRegions();
 				try
 				{
 				}
 				finally
 				{
-					System.Threading.Interlocked.Increment(ref sy);
+					System.Threading.Interlocked.Increment(ref InstanceCount);
 					incremented = true;
 				}
-				adi(self);
+				InitializeStages(self);
 			}
 			catch (System.Exception ex)
 			{
@@ -1368,7 +1368,7 @@ namespace talraNia.Video.FFMPEG
 				{
 					CleanupAfterLoadFailure(self, ex);
 				}
-				ThrowModuleLoadException(Target((gc*)self), ex);
+				ThrowModuleLoadException(Target((StringRoot*)self), ex);
 			}
 			catch
 			{
@@ -1376,13 +1376,13 @@ namespace talraNia.Video.FFMPEG
 				{
 					CleanupAfterLoadFailure(self, null);
 				}
-				ThrowModuleLoadException(Target((gc*)self), null);
+				ThrowModuleLoadException(Target((StringRoot*)self), null);
 			}
 		}
 
 		[SecuritySafeCritical]
 		[DebuggerStepThrough]
-		internal unsafe static gc* Construct(gc* self)
+		internal unsafe static StringRoot* Construct(StringRoot* self)
 		{
 			// The handle is allocated with no target. Assign later sets the string on the same
 			// handle, so no new handle is made per message.
@@ -1393,7 +1393,7 @@ namespace talraNia.Video.FFMPEG
 
 		[SecurityCritical]
 		[DebuggerStepThrough]
-		internal unsafe static void Destroy(gc* self)
+		internal unsafe static void Destroy(StringRoot* self)
 		{
 			System.IntPtr handlePointer = new System.IntPtr(*(void**)self);
 			System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePointer;
@@ -1403,7 +1403,7 @@ namespace talraNia.Video.FFMPEG
 
 		[DebuggerStepThrough]
 		[SecurityCritical]
-		internal unsafe static gc* Assign(gc* self, string t)
+		internal unsafe static StringRoot* Assign(StringRoot* self, string t)
 		{
 			System.IntPtr handlePointer = new System.IntPtr(*(void**)self);
 			System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePointer;
@@ -1412,7 +1412,7 @@ namespace talraNia.Video.FFMPEG
 		}
 
 		[SecuritySafeCritical]
-		internal unsafe static string Target(gc* self)
+		internal unsafe static string Target(StringRoot* self)
 		{
 			System.IntPtr handlePointer = new System.IntPtr(*(void**)self);
 			System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)handlePointer;
@@ -1441,7 +1441,7 @@ namespace talraNia.Video.FFMPEG
 			// Once LockHandle is cleared, GetLockHandleValue returns null until something stores a
 			// handle there again.
 			LockHandle = null;
-			ady(value);
+			AllocateLockHandle(value);
 		}
 
 		[SecuritySafeCritical]
@@ -1450,7 +1450,7 @@ namespace talraNia.Video.FFMPEG
 		internal static bool HasLockObject()
 		{
 			int exists;
-			if (adz() == null)
+			if (GetLockObject() == null)
 			{
 				exists = 0;
 			}
@@ -1484,7 +1484,7 @@ namespace talraNia.Video.FFMPEG
 			LockCount--;
 			if (LockCount == 0)
 			{
-				aea();
+				FreeLockHandle();
 			}
 		}
 
@@ -1492,14 +1492,14 @@ namespace talraNia.Video.FFMPEG
 		[SecurityCritical]
 		internal static void EnterLock()
 		{
-			System.Threading.Monitor.Enter(adz());
+			System.Threading.Monitor.Enter(GetLockObject());
 		}
 
 		[SecurityCritical]
 		[DebuggerStepThrough]
 		internal static void ExitLock()
 		{
-			System.Threading.Monitor.Exit(adz());
+			System.Threading.Monitor.Exit(GetLockObject());
 		}
 
 		[DebuggerStepThrough]
@@ -1563,9 +1563,9 @@ namespace talraNia.Video.FFMPEG
 				// by EncodePointer, so it must go through DecodePointer before use. The result is
 				// 1 only when AcquireLock reports a lock object.
 				System.IntPtr table = System.Runtime.InteropServices.Marshal.AllocHGlobal(256);
-				vh = (delegate*<void>*)EncodePointer(table.ToPointer());
-				vi = vh;
-				vg = 32uL;
+				__onexitbegin_m = (delegate*<void>*)EncodePointer(table.ToPointer());
+				__onexitend_m = __onexitbegin_m;
+				__exit_list_size_m = 32uL;
 				result = 1;
 			}
 			return result;
@@ -1592,9 +1592,9 @@ namespace talraNia.Video.FFMPEG
 		[DebuggerStepThrough]
 		internal static System.ModuleHandle CurrentModuleHandle()
 		{
-			// Tokens are resolved against this module, so c.ThisModule must be defined in the same
+			// Tokens are resolved against this module, so CrtImplementationDetails.ThisModule must be defined in the same
 			// module as the methods being resolved.
-			return typeof(c.ThisModule).Module.ModuleHandle;
+			return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 		}
 
 		[SecurityCritical]
@@ -1604,7 +1604,7 @@ namespace talraNia.Video.FFMPEG
 			System.ModuleHandle moduleHandle = CurrentModuleHandle();
 			// The pointer value is taken as a metadata token of this module, truncated to 32 bits,
 			// and resolved to a method's native entry point. Only tokens from the module that
-			// defines c.ThisModule resolve correctly.
+			// defines CrtImplementationDetails.ThisModule resolve correctly.
 			System.RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)(nint)methodToken);
 			System.IntPtr functionPointer = methodHandle.GetFunctionPointer();
 			return (delegate*<void*>)functionPointer.ToPointer();

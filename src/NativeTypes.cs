@@ -89,6 +89,14 @@ internal struct _EXCEPTION_POINTERS
 {
 }
 
+/// <summary>
+/// char[33]: up to 32 digits and the terminator.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size = 33)]
+internal struct DigitBuffer
+{
+}
+
 namespace std
 {
 	internal struct _Container_base0
@@ -154,11 +162,11 @@ namespace std
 	{
 	}
 
-	internal struct cv
+	internal struct wchar_allocator
 	{
 	}
 
-	internal struct cx
+	internal struct byte_allocator
 	{
 	}
 
@@ -182,24 +190,24 @@ namespace std
 	/// The byte vector: first, last and end-of-storage pointers.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 24)]
-	internal struct cs
+	internal struct byte_vector
 	{
 	}
 
 	/// <summary>
-	/// An iterator of cs: the element pointer.
+	/// An iterator of byte_vector: the element pointer.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	internal struct df
+	internal struct byte_vector_iterator
 	{
 	}
 
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	internal struct aj
+	internal struct byte_vector_const_iterator
 	{
 	}
 
-	internal struct bt
+	internal struct wstring
 	{
 	}
 
@@ -214,18 +222,7 @@ namespace msclr.interop.details
 	/// The char buffer pointer.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	internal struct bv
-	{
-	}
-}
-
-namespace b
-{
-	/// <summary>
-	/// char[33]: up to 32 digits and the terminator.
-	/// </summary>
-	[StructLayout(LayoutKind.Sequential, Size = 33)]
-	internal struct dg
+	internal struct char_buffer
 	{
 	}
 }
@@ -236,7 +233,7 @@ namespace talraNia.Video.FFMPEG
 	/// A GC root: the GCHandle value of the load-failure message.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	internal struct gc
+	internal struct StringRoot
 	{
 	}
 
@@ -244,7 +241,7 @@ namespace talraNia.Video.FFMPEG
 	/// A GC root of a ReaderPrivateData2.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	internal struct ab
+	internal struct ReaderPrivateData2Root
 	{
 	}
 
@@ -252,7 +249,7 @@ namespace talraNia.Video.FFMPEG
 	/// A GC root of a ReaderPrivateData.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	internal struct fr
+	internal struct ReaderPrivateDataRoot
 	{
 	}
 
@@ -260,7 +257,7 @@ namespace talraNia.Video.FFMPEG
 	/// A GC root of a WriterPrivateData.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
-	internal struct fu
+	internal struct WriterPrivateDataRoot
 	{
 	}
 

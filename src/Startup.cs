@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 // The module's start-up support: the stage states, the load exceptions, the unload handlers and
 // the start's own storage.
-namespace talraNia.Video.FFMPEG.c
+namespace talraNia.Video.FFMPEG.CrtImplementationDetails
 {
 	internal class Progress
 	{
@@ -82,7 +82,7 @@ namespace talraNia.Video.FFMPEG.c
 	}
 
 	/// <summary>
-	/// Its first 8 bytes are the gc root of the load-failure message.
+	/// Its first 8 bytes are the StringRoot of the load-failure message.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, Size = 8)]
 	internal struct LanguageSupport

@@ -22,8 +22,8 @@ public unsafe class InterruptCallbackTests
 	public void ReaderCallbackAbortsOnAbortOrTimeoutAndItsRootDies()
 	{
 		ReaderPrivateData data = new ReaderPrivateData { Timeout = 5000 };
-		fr root;
-		fr* rootPointer = &root;
+		ReaderPrivateDataRoot root;
+		ReaderPrivateDataRoot* rootPointer = &root;
 		Module1.Construct(rootPointer, data);
 		AssertPolls(() => Module1.ReaderInterruptCallback(rootPointer), (tick, abort) => { data.LastPacket = tick; data.Abort = abort; });
 		Assert.True(Module1.DeletingDestroy(rootPointer, 0u) == rootPointer);
@@ -35,8 +35,8 @@ public unsafe class InterruptCallbackTests
 	public void Reader2CallbackAbortsOnAbortOrTimeout()
 	{
 		ReaderPrivateData2 data = new ReaderPrivateData2 { Timeout = 5000 };
-		ab root;
-		ab* rootPointer = &root;
+		ReaderPrivateData2Root root;
+		ReaderPrivateData2Root* rootPointer = &root;
 		Module1.Construct(rootPointer, data);
 		AssertPolls(() => Module1.Reader2InterruptCallback(rootPointer), (tick, abort) => { data.LastPacket = tick; data.Abort = abort; });
 		Module1.Destroy(rootPointer);
@@ -46,8 +46,8 @@ public unsafe class InterruptCallbackTests
 	public void WriterCallbackAbortsOnAbortOrTimeout()
 	{
 		WriterPrivateData data = new WriterPrivateData { Timeout = 5000 };
-		fu root;
-		fu* rootPointer = &root;
+		WriterPrivateDataRoot root;
+		WriterPrivateDataRoot* rootPointer = &root;
 		Module1.Construct(rootPointer, data);
 		AssertPolls(() => Module1.WriterInterruptCallback(rootPointer), (tick, abort) => { data.LastPacket = tick; data.Abort = abort; });
 		Module1.Destroy(rootPointer);
@@ -56,7 +56,7 @@ public unsafe class InterruptCallbackTests
 	[Fact]
 	public void DeletingDestroyWithBitZeroFreesTheStorage()
 	{
-		ab* root = (ab*)Module1.@new(8uL);
+		ReaderPrivateData2Root* root = (ReaderPrivateData2Root*)Module1.@new(8uL);
 		Module1.Construct(root, new ReaderPrivateData2());
 		Assert.True(Module1.DeletingDestroy(root, 1u) == root);
 	}

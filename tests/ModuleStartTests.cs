@@ -1,6 +1,6 @@
 using System;
 using talraNia.Video.FFMPEG;
-using talraNia.Video.FFMPEG.c;
+using talraNia.Video.FFMPEG.CrtImplementationDetails;
 using Xunit;
 
 /// <summary>
@@ -66,12 +66,12 @@ public unsafe class ModuleStartTests
 	{
 		Assert.Equal(AppDomain.CurrentDomain.IsDefaultAppDomain(), Module1.DomainFlag);
 		Assert.Equal(1, Module1.Initialized);
-		Assert.Equal(1, Module1.sy);
-		Assert.True(Module1.vh != null && Module1.vh == Module1.vi && Module1.vg == 32uL);
+		Assert.Equal(1, Module1.InstanceCount);
+		Assert.True(Module1.__onexitbegin_m != null && Module1.__onexitbegin_m == Module1.__onexitend_m && Module1.__exit_list_size_m == 32uL);
 		Assert.True(Module1.__onexitbegin_app_domain != null && Module1.__onexitbegin_app_domain == Module1.__onexitend_app_domain && Module1.__exit_list_size_app_domain == 32uL);
 		Assert.True(Module1.HasLockObject());
 		Assert.Equal(2, Module1.LockCount);
-		Assert.True(Module1.sx && Module1.tg && Module1.su && Module1.sw);
+		Assert.True(Module1.NativeStarted && Module1.CexitPending && Module1.PerProcessStarted && Module1.DefaultDomainStarted);
 		Assert.Equal(__enative_startup_state.__initialized, Module1.__native_startup_state);
 		Assert.Contains(Module1.DomainUnload, ModuleUninitializer._ModuleUninitializer.handlers);
 	}
@@ -79,8 +79,8 @@ public unsafe class ModuleStartTests
 	[Fact]
 	public void AStartRefusedUnderTheLoaderLockFailsWithItsStagesMessage()
 	{
-		int started = Module1.sy;
-		Module1.sx = false;
+		int started = Module1.InstanceCount;
+		Module1.NativeStarted = false;
 		Module1.__native_startup_state = __enative_startup_state.__uninitialized;
 		Module1.__native_dllmain_reason = 1u;
 		try
@@ -88,7 +88,7 @@ public unsafe class ModuleStartTests
 			ModuleLoadException failure = Assert.Throws<ModuleLoadException>(Start);
 			Assert.Equal("The C++ module failed to load while attempting to initialize the default appdomain.\n", failure.Message);
 			Assert.IsType<InvalidOperationException>(failure.InnerException);
-			Assert.Equal(started, Module1.sy);
+			Assert.Equal(started, Module1.InstanceCount);
 			Assert.True(Module1.__onexitbegin_app_domain == null);
 
 			// The cleanup runs the app-domain exit list again; an entry that throws there reaches
@@ -98,13 +98,13 @@ public unsafe class ModuleStartTests
 			ModuleLoadExceptionHandlerException nested = Assert.Throws<ModuleLoadExceptionHandlerException>(Start);
 			Assert.IsType<InvalidOperationException>(nested.InnerException);
 			Assert.IsType<InvalidCastException>(nested.NestedException);
-			Assert.Equal(started, Module1.sy);
+			Assert.Equal(started, Module1.InstanceCount);
 		}
 		finally
 		{
 			Module1.__native_dllmain_reason = uint.MaxValue;
 			Module1.__onexitend_app_domain = Module1.__onexitbegin_app_domain;
-			Module1.act();
+			Module1.StartDefaultDomain();
 		}
 	}
 
@@ -114,15 +114,15 @@ public unsafe class ModuleStartTests
 		Environment.SetEnvironmentVariable(Record, null);
 		AddExitEntry(ref Module1.__onexitend_app_domain, &First);
 		AddExitEntry(ref Module1.__onexitend_app_domain, &Second);
-		AddExitEntry(ref Module1.vi, &Process);
+		AddExitEntry(ref Module1.__onexitend_m, &Process);
 		try
 		{
 			Module1.DomainUnload(null, EventArgs.Empty);
 			Module1.DomainUnload(null, EventArgs.Empty);
 			Assert.Equal("21p", Environment.GetEnvironmentVariable(Record));
-			Assert.Equal(0, Module1.sy);
-			Assert.True(Module1.vh == null && Module1.__onexitbegin_app_domain == null);
-			Assert.False(Module1.su || Module1.sx || Module1.tg || Module1.sw || Module1.HasLockObject());
+			Assert.Equal(0, Module1.InstanceCount);
+			Assert.True(Module1.__onexitbegin_m == null && Module1.__onexitbegin_app_domain == null);
+			Assert.False(Module1.PerProcessStarted || Module1.NativeStarted || Module1.CexitPending || Module1.DefaultDomainStarted || Module1.HasLockObject());
 			Assert.Equal(__enative_startup_state.__uninitialized, Module1.__native_startup_state);
 		}
 		finally
@@ -141,7 +141,7 @@ public unsafe class ModuleStartTests
 		{
 			Module1.DomainUnload(null, EventArgs.Empty);
 			Assert.Equal(0, Module1.Uninitialized);
-			Assert.Equal(1, Module1.sy);
+			Assert.Equal(1, Module1.InstanceCount);
 		}
 		finally
 		{
@@ -169,10 +169,10 @@ public unsafe class ModuleStartTests
 	[Fact]
 	public void TheLockObjectLivesWhileItHasReferences()
 	{
-		object first = Module1.adz();
+		object first = Module1.GetLockObject();
 		Module1.AddLockReference();
 		Assert.Equal(3, Module1.LockCount);
-		Assert.Same(first, Module1.adz());
+		Assert.Same(first, Module1.GetLockObject());
 		Module1.RemoveLockReference();
 		Module1.RemoveLockReference();
 		Module1.RemoveLockReference();
@@ -181,7 +181,7 @@ public unsafe class ModuleStartTests
 		Module1.AddLockReference();
 		Module1.AddLockReference();
 		Assert.Equal(2, Module1.LockCount);
-		Assert.NotSame(first, Module1.adz());
+		Assert.NotSame(first, Module1.GetLockObject());
 		Assert.True(Module1.TryEnterLock() && Module1.TryExitLock());
 	}
 

@@ -14,7 +14,7 @@ public unsafe class RuntimeHelperTests
 	[Fact]
 	public void CharBufferHandsItsBufferOverOnRelease()
 	{
-		msclr.interop.details.bv buffer;
+		msclr.interop.details.char_buffer buffer;
 		Module1.Construct(&buffer, 16uL);
 		sbyte* held = Module1.GetBuffer(&buffer);
 		Assert.True(held != null);
@@ -27,7 +27,7 @@ public unsafe class RuntimeHelperTests
 	[Fact]
 	public void FormatIntegerWritesDigitsAndRefusesABadRadix()
 	{
-		b.dg digits;
+		DigitBuffer digits;
 		Assert.Equal(0, Module1.FormatInteger(-255, &digits, 10));
 		Assert.Equal("-255", new string((sbyte*)&digits));
 		Assert.Equal(0, Module1.FormatInteger(-1, &digits, 2));
@@ -56,16 +56,16 @@ public unsafe class RuntimeHelperTests
 	public void ByteVectorIteratorsWalkAndCompareItsBytes()
 	{
 		byte* bytes = stackalloc byte[] { 1, 2, 3, 4 };
-		std.cs vector;
+		std.byte_vector vector;
 		byte** parts = (byte**)&vector;
 		parts[0] = bytes;
 		parts[1] = parts[2] = bytes + 4;
-		std.df at;
+		std.byte_vector_iterator at;
 		Module1.Begin(&vector, &at);
 		Assert.Equal(1, *Module1.Dereference(&at));
 		Assert.Equal(3, *Module1.Dereference(Module1.Increment(Module1.Advance(&at, 1L))));
 		Assert.Equal(4, *Module1.ElementAt(&vector, 3uL));
-		std.aj left, right;
+		std.byte_vector_const_iterator left, right;
 		Module1.Construct(&left, bytes, null);
 		Module1.Construct(&right, bytes + 1, null);
 		Assert.True(Module1.NotEqual(&left, &right) && !Module1.Equal(&left, &right));
@@ -86,7 +86,7 @@ public unsafe class RuntimeHelperTests
 	{
 		byte* source = stackalloc byte[] { 7, 8, 9 };
 		byte* roomy = stackalloc byte[4];
-		std.cs right, left;
+		std.byte_vector right, left;
 		byte** rightParts = (byte**)&right;
 		byte** leftParts = (byte**)&left;
 		rightParts[0] = source;
