@@ -168,14 +168,14 @@ namespace talraNia.Video.FFMPEG
 		[SecurityCritical]
 		internal unsafe static void AllocateLockHandle(object value)
 		{
-			System.IntPtr handlePointer = (System.IntPtr)GCHandle.Alloc(value);
+			IntPtr handlePointer = (IntPtr)GCHandle.Alloc(value);
 			LockHandle = handlePointer.ToPointer();
 		}
 
 		[SecuritySafeCritical]
 		internal static object GetLockObject()
 		{
-			System.ValueType handle = GetLockHandleValue();
+			ValueType handle = GetLockHandleValue();
 			return (handle == null) ? null : ((GCHandle)handle).Target;
 		}
 

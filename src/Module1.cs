@@ -469,7 +469,7 @@ namespace talraNia.Video.FFMPEG
 		{
 			// _N counts UTF-16 chars, so the byte count is doubled: 10 chars move 20 bytes.
 			// memmove allows the ranges to overlap.
-			return (char*)memmove((void*)_S1, (void*)_S2, _N * 2uL);
+			return (char*)memmove(_S1, _S2, _N * 2uL);
 		}
 
 		[SpecialName]
@@ -499,12 +499,12 @@ namespace talraNia.Video.FFMPEG
 		{
 			// _Count counts chars, at 2 bytes each: 5 chars move 10 bytes, and overlapping ranges
 			// are allowed.
-			return (char*)memmove((void*)_First1, (void*)_First2, _Count * 2uL);
+			return (char*)memmove(_First1, _First2, _Count * 2uL);
 		}
 
 		internal unsafe static void CharAssign(char* _Left, char* _Right)
 		{
-			*(ushort*)_Left = *(ushort*)_Right;
+			*_Left = *_Right;
 		}
 
 		internal unsafe static void Adopt(std._Iterator_base0* self, void* parent)
@@ -559,7 +559,7 @@ namespace talraNia.Video.FFMPEG
 			// Abort is set. Example: LastPacket 10000, tick 15001, Timeout 5000 gives elapsed
 			// 5001, which is over 5000, so 1 is returned. The uint tick is zero-extended, so it is
 			// never negative before the subtraction.
-			if ((long)(ulong)GetTickCount() - lastPacket <= Target((ReaderPrivateData2Root*)ctx).Timeout && !Target((ReaderPrivateData2Root*)ctx).Abort)
+			if ((long)GetTickCount() - lastPacket <= Target((ReaderPrivateData2Root*)ctx).Timeout && !Target((ReaderPrivateData2Root*)ctx).Abort)
 			{
 				return 0;
 			}
@@ -586,7 +586,7 @@ namespace talraNia.Video.FFMPEG
 		/// </summary>
 		internal unsafe static msclr.interop.details.char_buffer* Construct(msclr.interop.details.char_buffer* self, ulong _size)
 		{
-			*(long*)self = (long)AllocateMemory(_size);
+			*(void**)self = AllocateMemory(_size);
 			return self;
 		}
 
@@ -645,7 +645,7 @@ namespace talraNia.Video.FFMPEG
 		internal unsafe static byte* ElementAt(std.byte_vector* self, ulong _Pos)
 		{
 			// No range check is made here; _Pos must be below the element count.
-			return *(byte**)self + (long)_Pos;
+			return *(byte**)self + _Pos;
 		}
 
 		[SpecialName]
@@ -706,17 +706,17 @@ namespace talraNia.Video.FFMPEG
 
 		internal unsafe static ulong MaxSize(std.wstring* self)
 		{
-			return 9223372036854775806uL;
+			return long.MaxValue - 1;
 		}
 
 		internal unsafe static ulong MaxSize(std.byte_vector* self)
 		{
-			return 18446744073709551615uL;
+			return ulong.MaxValue;
 		}
 
 		internal unsafe static std.byte_vector_iterator* Construct(std.byte_vector_iterator* self, byte* _Parg, std._Container_base0* _Pvector)
 		{
-			*(long*)self = (long)_Parg;
+			*(byte**)self = _Parg;
 			return self;
 		}
 
@@ -731,22 +731,22 @@ namespace talraNia.Video.FFMPEG
 		{
 			// Only the stored pointers are compared, so two iterators over different containers at
 			// the same address compare equal.
-			return ((((*(long*)self == *(long*)_Right) ? 1u : 0u) == 0));
+			return *(long*)self != *(long*)_Right;
 		}
 
 		internal unsafe static ulong MaxSize(std.wchar_allocator* self)
 		{
-			return 9223372036854775807uL;
+			return long.MaxValue;
 		}
 
 		internal unsafe static ulong MaxSize(std.byte_allocator* self)
 		{
-			return 18446744073709551615uL;
+			return ulong.MaxValue;
 		}
 
 		internal unsafe static std.byte_vector_const_iterator* Construct(std.byte_vector_const_iterator* self, byte* _Parg, std._Container_base0* _Pvector)
 		{
-			*(long*)self = (long)_Parg;
+			*(byte**)self = _Parg;
 			return self;
 		}
 
@@ -759,7 +759,7 @@ namespace talraNia.Video.FFMPEG
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal unsafe static bool Equal(std.byte_vector_const_iterator* self, std.byte_vector_const_iterator* _Right)
 		{
-			return ((*(long*)self == *(long*)_Right) ? 1u : 0u) != 0;
+			return *(long*)self == *(long*)_Right;
 		}
 
 		internal unsafe static void CheckCompatible(std.byte_vector_const_iterator* self, std.byte_vector_const_iterator* other)
@@ -835,9 +835,9 @@ namespace talraNia.Video.FFMPEG
 
 		internal unsafe static void Swap(byte** _Left, byte** _Right)
 		{
-			byte* held = *(byte**)_Left;
-			*(long*)_Left = (long)(*(byte**)_Right);
-			*(long*)_Right = (long)held;
+			byte* held = *_Left;
+			*_Left = *_Right;
+			*_Right = held;
 		}
 
 		internal unsafe static std.byte_vector* Move(std.byte_vector* _Arg)
@@ -1047,25 +1047,16 @@ namespace talraNia.Video.FFMPEG
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal static bool IsDllMainReasonSet()
 		{
-			int isSet;
 			// uint.MaxValue marks "no reason recorded". Any other value, including 0, counts as
 			// set.
-			if (__native_dllmain_reason == uint.MaxValue)
-			{
-				isSet = 0;
-			}
-			else
-			{
-				isSet = 1;
-			}
-			return (byte)isSet != 0;
+			return __native_dllmain_reason != uint.MaxValue;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal static bool IsDllMainAttach()
 		{
 			// 1 is the Windows process-attach reason.
-			return (((__native_dllmain_reason == 1) ? 1u : 0u) != 0);
+			return __native_dllmain_reason == 1;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -1073,22 +1064,13 @@ namespace talraNia.Video.FFMPEG
 		{
 			// 0 is the Windows process-detach reason. It is not the same as "unset", which is
 			// uint.MaxValue.
-			return (((__native_dllmain_reason == 0) ? 1u : 0u) != 0);
+			return __native_dllmain_reason == 0;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal static bool IsVcclritReasonSet()
 		{
-			int isSet;
-			if (__native_vcclrit_reason == uint.MaxValue)
-			{
-				isSet = 0;
-			}
-			else
-			{
-				isSet = 1;
-			}
-			return (byte)isSet != 0;
+			return __native_vcclrit_reason != uint.MaxValue;
 		}
 
 		/// <summary>
@@ -1099,45 +1081,18 @@ namespace talraNia.Video.FFMPEG
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal static bool IsInitializationAllowed()
 		{
-			int dllMainSet;
-			if (__native_dllmain_reason == uint.MaxValue)
-			{
-				dllMainSet = 0;
-			}
-			else
-			{
-				dllMainSet = 1;
-			}
 			// When no DllMain reason was ever recorded, nothing is running under DllMain, so
 			// initialization is always allowed.
-			if ((byte)dllMainSet == 0)
+			if (__native_dllmain_reason == uint.MaxValue)
 			{
 				return true;
-			}
-			int vcclritSet;
-			if (__native_vcclrit_reason == uint.MaxValue)
-			{
-				vcclritSet = 0;
-			}
-			else
-			{
-				vcclritSet = 1;
 			}
 			// A recorded vcclrit reason allows initialization whatever the DllMain reason is.
-			if ((byte)vcclritSet != 0)
+			if (__native_vcclrit_reason != uint.MaxValue)
 			{
 				return true;
 			}
-			int allowed;
-			if ((((__native_dllmain_reason == 1) ? 1u : 0u) == 0) && (((__native_dllmain_reason == 0) ? 1u : 0u) == 0))
-			{
-				allowed = 1;
-			}
-			else
-			{
-				allowed = 0;
-			}
-			return (byte)allowed != 0;
+			return __native_dllmain_reason != 1 && __native_dllmain_reason != 0;
 		}
 
 		internal static void ThrowNestedModuleLoadException(System.Exception innerException, System.Exception nestedException)
@@ -1172,16 +1127,7 @@ namespace talraNia.Video.FFMPEG
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal static bool IsNativeStartupPending()
 		{
-			int pending;
-			if ((HasPerProcess() && !PerProcessStarted) || (HasNative() && !NativeStarted && __native_startup_state == __enative_startup_state.__uninitialized))
-			{
-				pending = 1;
-			}
-			else
-			{
-				pending = 0;
-			}
-			return (byte)pending != 0;
+			return (HasPerProcess() && !PerProcessStarted) || (HasNative() && !NativeStarted && __native_startup_state == __enative_startup_state.__uninitialized);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -1429,7 +1375,7 @@ namespace talraNia.Video.FFMPEG
 			if (LockHandle != null)
 			{
 				System.IntPtr handlePointer = new System.IntPtr(LockHandle);
-				return (System.ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(handlePointer);
+				return System.Runtime.InteropServices.GCHandle.FromIntPtr(handlePointer);
 			}
 			return null;
 		}
@@ -1449,16 +1395,7 @@ namespace talraNia.Video.FFMPEG
 		[return: MarshalAs(UnmanagedType.U1)]
 		internal static bool HasLockObject()
 		{
-			int exists;
-			if (GetLockObject() == null)
-			{
-				exists = 0;
-			}
-			else
-			{
-				exists = 1;
-			}
-			return (byte)exists != 0;
+			return GetLockObject() != null;
 		}
 
 		[DebuggerStepThrough]
@@ -1540,7 +1477,7 @@ namespace talraNia.Video.FFMPEG
 		{
 			AddLockReference();
 			// This reports whether a lock object exists after the reference was added. The
-			// _initatexit methods compare the result with true.
+			// _initatexit methods allocate their tables only when it is true.
 			return HasLockObject();
 		}
 
@@ -1555,15 +1492,14 @@ namespace talraNia.Video.FFMPEG
 		[DebuggerStepThrough]
 		internal unsafe static int _initatexit_m()
 		{
-			bool expected = true;
 			int result = 0;
-			if (AcquireLock() == expected)
+			if (AcquireLock())
 			{
 				// 256 bytes holds 32 eight-byte function pointers. The pointer is stored encoded
 				// by EncodePointer, so it must go through DecodePointer before use. The result is
 				// 1 only when AcquireLock reports a lock object.
 				System.IntPtr table = System.Runtime.InteropServices.Marshal.AllocHGlobal(256);
-				__onexitbegin_m = (delegate*<void>*)EncodePointer(table.ToPointer());
+				__onexitbegin_m = EncodePointer(table.ToPointer());
 				__onexitend_m = __onexitbegin_m;
 				__exit_list_size_m = 32uL;
 				result = 1;
@@ -1575,13 +1511,12 @@ namespace talraNia.Video.FFMPEG
 		[SecurityCritical]
 		internal unsafe static int _initatexit_app_domain()
 		{
-			bool expected = true;
-			if (AcquireLock() == expected)
+			if (AcquireLock())
 			{
 				System.IntPtr table = System.Runtime.InteropServices.Marshal.AllocHGlobal(256);
 				// Begin and end start equal, so the exit list starts empty with room for 32
 				// entries (32 × 8 = 256 bytes). Both are stored encoded.
-				__onexitbegin_app_domain = (delegate*<void>*)EncodePointer(table.ToPointer());
+				__onexitbegin_app_domain = EncodePointer(table.ToPointer());
 				__onexitend_app_domain = __onexitbegin_app_domain;
 				__exit_list_size_app_domain = 32uL;
 			}
@@ -1605,7 +1540,7 @@ namespace talraNia.Video.FFMPEG
 			// The pointer value is taken as a metadata token of this module, truncated to 32 bits,
 			// and resolved to a method's native entry point. Only tokens from the module that
 			// defines CrtImplementationDetails.ThisModule resolve correctly.
-			System.RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)(nint)methodToken);
+			System.RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
 			System.IntPtr functionPointer = methodHandle.GetFunctionPointer();
 			return (delegate*<void*>)functionPointer.ToPointer();
 		}
